@@ -25,9 +25,7 @@ public static class Program
         }
     }
 
-    /// <summary>
-    /// A fresh run: a new engine and ad SDK, the two scenes registered, and the main menu loaded.
-    /// </summary>
+    // A fresh run: a new engine and ad SDK, the two scenes, and the main menu loaded.
     public static void Start()
     {
         Engine.Reset();
@@ -38,10 +36,7 @@ public static class Program
         Engine.Step(Step);
     }
 
-    /// <summary>
-    /// "wait S", "drive X [SPEED]", "show", or a button: a public method of a script in the scene, with an
-    /// optional whole number. A drive or a button runs one frame after it.
-    /// </summary>
+    // A drive or a button press runs one frame after it.
     public static void Command(string line)
     {
         string[] word = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -114,19 +109,16 @@ public static class Program
 
     static T[] Many<T>(int count, Func<int, T> make) => Enumerable.Range(0, count).Select(make).ToArray();
 
-    /// <summary>
-    /// The three control images, showing the unselected looks; sprites 0 to 2 are selected, 3 to 5 not.
-    /// </summary>
+    // The three control images show the unselected looks, sprites 3 to 5.
     static void Controls(out Image[] images, out Sprite[] sprites)
     {
         string[] look = { "Arrow", "Tilt", "Steering" };
-        Sprite[] all = look.Select(l => new Sprite { name = l + " on" }).Concat(look.Select(l => new Sprite { name = l + " off" })).ToArray();
+        Sprite[] all = sprites = look.Select(l => l + " on").Concat(look.Select(l => l + " off")).Select(n => new Sprite { name = n }).ToArray();
         images = Many(3, c => Make(look[c] + "Btn").AddComponent<Image>());
         for (int c = 0; c < 3; c++)
         {
             images[c].sprite = all[c + 3];
         }
-        sprites = all;
     }
 
     static void MainMenu()
@@ -175,10 +167,7 @@ public static class Program
         game.lm = Many(9, Level);
     }
 
-    /// <summary>
-    /// A bus on the road along x, its door on the -z side: the path leads from outside the door in, past the
-    /// Waypoint trigger at the bus's middle, to the back.
-    /// </summary>
+    // The road runs along x and the door is on the -z side; the path leads in past the Waypoint, to the back.
     static GameObject Bus(int number)
     {
         GameObject bus = Make("Bus " + number, null, false, "Player");
@@ -207,9 +196,7 @@ public static class Program
         return manager;
     }
 
-    /// <summary>
-    /// A bus stop trigger on the road with three passengers waiting on the -z side, facing the road.
-    /// </summary>
+    // A stop on the road, its passengers waiting on the -z side, facing it.
     static GameObject Stop(GameObject level, int number, float x)
     {
         GameObject stop = Make("Stop " + number, level, false, "Untagged", x);

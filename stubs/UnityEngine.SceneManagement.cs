@@ -9,10 +9,7 @@ public struct Scene
     public string name;
 }
 
-/// <summary>
-/// A load takes effect after the current frame; an async one once its progress has reached 0.9 and its
-/// activation is allowed.
-/// </summary>
+// A load takes effect at the next frame; an async one once it has reached 0.9 and activation is allowed.
 public static class SceneManager
 {
     public static void LoadScene(int buildIndex) => Engine.next = buildIndex;

@@ -78,9 +78,7 @@ public class Component : Object
     public T GetComponent<T>() => gameObject.GetComponent<T>();
 }
 
-/// <summary>
-/// A child follows its parent's position; rotation is the object's own.
-/// </summary>
+// A child follows its parent's position; rotation is the object's own.
 public class Transform : Component
 {
     public Vector3 localPosition;
@@ -118,9 +116,6 @@ public class MonoBehaviour : Component
 {
     internal bool awoken, started;
 
-    /// <summary>
-    /// Runs to the first yield at once, then once a frame while its object lives.
-    /// </summary>
     public void StartCoroutine(IEnumerator routine)
     {
         if (routine.MoveNext())
@@ -160,9 +155,7 @@ public struct Vector3
     public override string ToString() => $"({x:0.0}, {y:0.0}, {z:0.0})";
 }
 
-/// <summary>
-/// A turn about the up axis alone, as the bus and the passengers move on flat ground.
-/// </summary>
+// A turn about the up axis alone: the bus and the passengers move on flat ground.
 public struct Quaternion
 {
     public float yaw;
@@ -171,9 +164,6 @@ public struct Quaternion
 
     public static Quaternion LookRotation(Vector3 forward) => new Quaternion { yaw = (float)Math.Atan2(forward.x, forward.z) };
 
-    /// <summary>
-    /// Turns the part t (clamped to 0..1) of the shorter way from a to b.
-    /// </summary>
     public static Quaternion Slerp(Quaternion a, Quaternion b, float t) =>
         new Quaternion { yaw = a.yaw + (float)Math.IEEERemainder(b.yaw - a.yaw, 2 * Math.PI) * Math.Clamp(t, 0, 1) };
 
@@ -194,11 +184,13 @@ public class Collider : Component
 
 public class Animator : Component
 {
-    public Dictionary<string, bool> parameters = new Dictionary<string, bool>();
+    public void SetBool(string name, bool value)
+    {
+    }
 
-    public void SetBool(string name, bool value) => parameters[name] = value;
-
-    public void SetTrigger(string name) => parameters[name] = true;
+    public void SetTrigger(string name)
+    {
+    }
 }
 
 public class AudioSource : Component
@@ -239,9 +231,7 @@ public static class Debug
     public static void Log(object message) => Console.WriteLine(message);
 }
 
-/// <summary>
-/// Kept in memory for the run.
-/// </summary>
+// Kept in memory for the run.
 public static class PlayerPrefs
 {
     public static SortedDictionary<string, int> saved = new SortedDictionary<string, int>();
@@ -281,9 +271,7 @@ public class WaitUntil : CustomYieldInstruction
     public override bool keepWaiting => !predicate();
 }
 
-/// <summary>
-/// Waits in game time, so it stands still while Time.timeScale is 0.
-/// </summary>
+// Waits in game time, so it stands still while Time.timeScale is 0.
 public class WaitForSeconds : CustomYieldInstruction
 {
     readonly float end;
@@ -300,11 +288,8 @@ public class AsyncOperation
     internal int scene;
 }
 
-/// <summary>
-/// The engine's running part, stepped by the host: a scene load asked for in the last frame, then Awake,
-/// Start and Update on active objects, coroutines, rigidbodies moving by their velocity, and trigger
-/// messages between overlapping colliders.
-/// </summary>
+// The engine's running part, stepped by the host: a scene load asked for, then Awake, Start and Update on
+// active objects, coroutines, rigidbodies moving by their velocity, and trigger messages.
 public static class Engine
 {
     public static List<GameObject> objects = new List<GameObject>();
@@ -394,9 +379,7 @@ public static class Engine
         objects.RemoveAll(g => g.dead);
     }
 
-    /// <summary>
-    /// Invokes a message or button method by name, public or not; like Unity, logs what it throws.
-    /// </summary>
+    // Like Unity, logs what a message or button throws.
     public static void Send(MonoBehaviour target, string message, params object[] args)
     {
         try
@@ -411,11 +394,8 @@ public static class Engine
 
     static List<T> Active<T>() => objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
 
-    /// <summary>
-    /// Two enabled colliders under different roots, one a trigger, touch while their spheres overlap. Enter
-    /// and exit go to the scripts on both objects and on each one's root; a collider that is switched off
-    /// or gone leaves with no exit, as in Unity.
-    /// </summary>
+    // Enabled colliders under different roots, one a trigger, touch while their spheres overlap. The
+    // scripts on both objects and their roots are told; one switched off or gone leaves with no exit.
     static void Triggers()
     {
         List<Collider> colliders = Active<Collider>().FindAll(c => c.enabled);
