@@ -113,11 +113,11 @@ public static class Program
     static void Controls(out Image[] images, out Sprite[] sprites)
     {
         string[] look = { "Arrow", "Tilt", "Steering" };
-        Sprite[] all = sprites = look.Select(l => l + " on").Concat(look.Select(l => l + " off")).Select(n => new Sprite { name = n }).ToArray();
+        sprites = look.Select(l => l + " on").Concat(look.Select(l => l + " off")).Select(n => new Sprite { name = n }).ToArray();
         images = Many(3, c => Make(look[c] + "Btn").AddComponent<Image>());
         for (int c = 0; c < 3; c++)
         {
-            images[c].sprite = all[c + 3];
+            images[c].sprite = sprites[c + 3];
         }
     }
 
