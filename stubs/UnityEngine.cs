@@ -441,7 +441,6 @@ public static class Engine
         {
             Object.Destroy(g);
         }
-        objects.RemoveAll(g => g.dead);
         active = new Scene { buildIndex = next, name = scenes[next].name };
         next = -1;
         scenes[active.buildIndex].build();
