@@ -91,6 +91,11 @@ public class AdmobManager : MonoBehaviour
     IEnumerator ShowRewardAdd1()
     {
         
+        // Requests a video here too, in case none was requested while offline at start.
+        if (!rewardBasedVideo.IsLoaded())
+        {
+            RequestRewardBasedVideo();
+        }
         // Waits with no timeout; if no video ever loads, this coroutine never ends.
         yield return new WaitUntil(() => rewardBasedVideo.IsLoaded());
         yield return new WaitForSeconds(0.1f);

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps one instance across scene loads, like AdmobManager. When online it loads an interstitial;
-/// ShowInterstitial shows a loaded one, then loads the next.
+/// ShowInterstitial shows a loaded one, then loads the next; with none, as when offline at start, it loads one.
 /// </summary>
 public class FacebookAdManager : MonoBehaviour
 {
@@ -50,6 +50,10 @@ public class FacebookAdManager : MonoBehaviour
         {
             isLoaded = false;
             interstitialAd.Show();
+            LoadInterstitial();
+        }
+        else if (interstitialAd == null)
+        {
             LoadInterstitial();
         }
     }

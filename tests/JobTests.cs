@@ -143,14 +143,21 @@ public class JobTests
     [Fact]
     public void RewardVideoAddsCoinsAndRequestsTheNextButNotOffline()
     {
+        // The ad managers start offline, so nothing is requested before the player taps.
+        UnityEngine.Object.Destroy(AdmobManager.Instance.gameObject);
+        UnityEngine.Object.Destroy(FacebookAdManager.Instance.gameObject);
+        GoogleMobileAds.Api.RewardBasedVideoAd.Instance = new GoogleMobileAds.Api.RewardBasedVideoAd();
         Application.internetReachability = NetworkReachability.NotReachable;
-        Do("NextBus", "Buy", "RewardVideo", "wait 1");
+        SceneManager.LoadScene(0);
+        Do("wait 0.02", "NextBus", "Buy", "RewardVideo", "wait 1");
         Assert.Equal(0, Count("Rewarded video shown"));
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Do("RewardVideo", "wait 0.2");
         Assert.True(Pref("Coin") == 3000 && Menu.scoreText.text == "3000" && !Menu.MoreCash.activeSelf);
         Assert.Equal(1, Count("Rewarded video shown"));
         Assert.True(GoogleMobileAds.Api.RewardBasedVideoAd.Instance.IsLoaded());
+        Do("PreviousBus", "Career", "Play", "Play");
+        Assert.Equal(1, Count("Interstitial"));
     }
 
     [Fact]
