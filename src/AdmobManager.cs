@@ -85,10 +85,10 @@ public class AdmobManager : MonoBehaviour
     {
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
-            StartCoroutine(ShowRewardAdd1());
+            StartCoroutine(ShowRewardAdWhenLoaded());
         }
     }
-    IEnumerator ShowRewardAdd1()
+    IEnumerator ShowRewardAdWhenLoaded()
     {
         
         // Requests a video here too, in case none was requested while offline at start.
