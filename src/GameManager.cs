@@ -107,11 +107,11 @@ public class GameManager : MonoBehaviour
         Tire1Enter = Tire2Enter = Tire3Enter = Tire4Enter = false;
         enter = true;
         // Seated passengers are hidden 10 seconds after the door closes.
-        StartCoroutine(waitPlayer());
+        StartCoroutine(HideSeatedPassengers());
         doorClose.SetActive(false);
     }
 
-    IEnumerator waitPlayer()
+    IEnumerator HideSeatedPassengers()
     {
         yield return new WaitForSeconds(10);
         for (int p = 0; p < player.GetComponent<PassengerActive>().passenger .Length; p++)
